@@ -50,6 +50,8 @@ namespace Calendar
     }
     class Program
     {
+        // 节假日接口地址，可由环境变量 HOLIDAY_API 指定
+        private static readonly string api = Environment.GetEnvironmentVariable("HOLIDAY_API") ?? "https://sp0.baidu.com/8aQDcjqpAAV3otqbppnN2DJv/api.php";
         static void Main(string[] args)
         {
             GetHoliday();
@@ -124,7 +126,7 @@ namespace Calendar
             WebClient client = new WebClient();
             // The default ANSI encoding is used here because this request asks for oe=gbk output.
             client.Encoding = System.Text.Encoding.Default;
-            var url = "https://sp0.baidu.com/8aQDcjqpAAV3otqbppnN2DJv/api.php?query=" + date + "&resource_id=6018&ie=utf8&oe=gbk";
+            var url = api + "?query=" + date + "&resource_id=6018&ie=utf8&oe=gbk";
             var holidayStr = client.DownloadString(url);
             try
             {
@@ -181,7 +183,7 @@ namespace Calendar
             WebClient client = new WebClient();
             // This request has no oe parameter, and the body is decoded as UTF-8.
             client.Encoding = System.Text.Encoding.UTF8;
-            var url = "https://sp0.baidu.com/8aQDcjqpAAV3otqbppnN2DJv/api.php?query=" + date + "&resource_id=6018";
+            var url = api + "?query=" + date + "&resource_id=6018";
             var holidayStr = client.DownloadString(url);
             try
             {
