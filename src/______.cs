@@ -55,6 +55,7 @@ namespace Calendar
         static void Main(string[] args)
         {
             GetHoliday();
+            CheckIsHoliday();
         }
         /// <summary>
         /// 获取节假日
@@ -144,7 +145,7 @@ namespace Calendar
                             DateTime.TryParse(item.date.ToString(), out var _date);
                             // Compare includes the time of day, so only a midnight value of time
                             // can match the parsed list date.
-                            if (DateTime.Compare(_date, time) == 0)
+                            if (DateTime.Compare(_date, time) == 0 && item.status == 1)
                             {
                                 return true;
                             }
@@ -164,7 +165,7 @@ namespace Calendar
                         foreach (var item in data.holiday.list)
                         {
                             DateTime.TryParse(item.date.ToString(), out var _date);
-                            if (DateTime.Compare(_date, time) == 0)
+                            if (DateTime.Compare(_date, time) == 0 && item.status == 1)
                             {
                                 return true;
                             }

@@ -50,12 +50,23 @@ namespace Calendar.Tests
         [Fact]
         public void GetHolidayListsDaysOffAndWorkingDaysOfEachMonth()
         {
-            var output = Run("2024-04\ny\n2024-05\ny\n2024-08\nn\n");
+            var output = Run("2024-04\ny\n2024-05\ny\n2024-08\nn\n2024-08-01\nn\n");
             Assert.Equal(new[]
             {
                 "日期：2024-04-04，休假", "日期：2024-04-05，休假", "日期：2024-04-06，休假", "日期：2024-04-07，上班", "日期：2024-04-28，上班",
                 "日期：2024-05-01，休假", "日期：2024-05-02，休假", "日期：2024-05-03，休假", "日期：2024-05-04，休假", "日期：2024-05-05，休假", "日期：2024-05-11，上班",
             }, output.Split('\n').Where(line => line.StartsWith("日期：")));
+        }
+
+        [Fact]
+        public void CheckIsHolidayCountsOnlyDaysOffAsStatutoryHolidays()
+        {
+            var output = Run("2024-08\nn\n2024-04-05\ny\n2024-04-07\ny\n2024-10-12\ny\n2024-08-01\ny\nabc\n2024-08-01\nn\n");
+            Assert.Contains("2024-04-05 是法定节假日！", output);
+            Assert.Contains("2024-04-07 不是法定节假日！", output);
+            Assert.Contains("2024-10-12 不是法定节假日！", output);
+            Assert.Contains("2024-08-01 不是法定节假日！", output);
+            Assert.Contains("日期转换错误！\n请输入日期(格式：yyyy-MM-dd)：", output);
         }
     }
 }
