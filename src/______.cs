@@ -124,7 +124,7 @@ namespace Calendar
             // the exact day.
             var date = time.Year + "-" + time.Month;
             // 创建Web访问对象
-            WebClient client = new WebClient();
+            using WebClient client = new WebClient();
             // The default ANSI encoding is used here because this request asks for oe=gbk output.
             client.Encoding = System.Text.Encoding.Default;
             var url = api + "?query=" + date + "&resource_id=6018&ie=utf8&oe=gbk";
@@ -181,7 +181,7 @@ namespace Calendar
         private static void GetHoliday(string date)
         {
             // 创建Web访问对象
-            WebClient client = new WebClient();
+            using WebClient client = new WebClient();
             // This request has no oe parameter, and the body is decoded as UTF-8.
             client.Encoding = System.Text.Encoding.UTF8;
             var url = api + "?query=" + date + "&resource_id=6018";
