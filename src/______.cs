@@ -119,7 +119,6 @@ namespace Calendar
         /// <returns>是否为假期</returns>
         private static bool CheckIsHoliday(DateTime time)
         {
-            var d = time.ToString("yyyy-MM-dd");
             // The query is the day's month, so the whole month is fetched and then searched for
             // the exact day.
             var date = time.Year + "-" + time.Month;
