@@ -69,8 +69,7 @@ namespace Calendar
                 string dateTime = Console.ReadLine();
                 // An input like "2024-05" parses as the first day of that month, so only the year
                 // and month matter here.
-                bool flag2 = DateTime.TryParse(dateTime, out var time);
-                if (!flag2)
+                if (!DateTime.TryParse(dateTime, out var time))
                 {
                     Console.WriteLine("日期转换错误！");
                     // Waits for a key so the error stays visible before the prompt repeats.
@@ -95,8 +94,7 @@ namespace Calendar
             {
                 Console.WriteLine("请输入日期(格式：yyyy-MM-dd)：");
                 string dateTime = Console.ReadLine();
-                bool flag2 = DateTime.TryParse(dateTime, out var time);
-                if (!flag2)
+                if (!DateTime.TryParse(dateTime, out var time))
                 {
                     Console.WriteLine("日期转换错误！");
                     flag = true;
