@@ -62,8 +62,8 @@ namespace Calendar
         /// </summary>
         private static void GetHoliday()
         {
-            bool flag = true;
-            while (flag)
+            bool isContinue = true;
+            while (isContinue)
             {
                 Console.WriteLine("请输入日期(格式：yyyy-MM)：");
                 string dateTime = Console.ReadLine();
@@ -81,7 +81,7 @@ namespace Calendar
                 GetHoliday(date);
                 Console.Write("是否继续？(y/Y)：");
                 string input = Console.ReadLine();
-                if (input.ToLower() != "y") flag = false;
+                if (input.ToLower() != "y") isContinue = false;
             }
         }
         /// <summary>
@@ -89,15 +89,15 @@ namespace Calendar
         /// </summary>
         private static void CheckIsHoliday()
         {
-            bool flag = true;
-            while (flag)
+            bool isContinue = true;
+            while (isContinue)
             {
                 Console.WriteLine("请输入日期(格式：yyyy-MM-dd)：");
                 string dateTime = Console.ReadLine();
                 if (!DateTime.TryParse(dateTime, out var time))
                 {
                     Console.WriteLine("日期转换错误！");
-                    flag = true;
+                    isContinue = true;
                     continue;
                 }
                 bool isHoliday = CheckIsHoliday(time);
@@ -107,7 +107,7 @@ namespace Calendar
                     Console.WriteLine($"{dateTime} 不是法定节假日！");
                 Console.Write("是否继续？(y/Y)：");
                 string input = Console.ReadLine();
-                if (input.ToLower() != "y") flag = false;
+                if (input.ToLower() != "y") isContinue = false;
             }
         }
         /// <summary>
